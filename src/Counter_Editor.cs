@@ -137,12 +137,12 @@ public class Counter_Editor : MonoBehaviour
     }
 
     /// <summary>
-    /// Sets the size back to the values captured by ScaleOpen, then fits the slider range to that
-    /// size.
+    /// Keeps the previewed size as the current size, then fits the slider range to that size.
     /// </summary>
     public void ApplyScale()
     {
-        character.rectTransform.sizeDelta = new(currWidth, currHeight);
+        currWidth = character.rectTransform.sizeDelta.x;
+        currHeight = character.rectTransform.sizeDelta.y;
 
         sliderX.maxValue = currWidth;
         sliderY.maxValue = currHeight;
