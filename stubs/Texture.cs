@@ -87,6 +87,6 @@ namespace UnityEngine
             return new Sprite { texture = texture, rect = rect };
         }
 
-        public override string ToString() => $"{name} {rect.width}x{rect.height}";
+        public override string ToString() => $"{name} {rect.width}x{rect.height}".Trim();
     }
 }

@@ -1,0 +1,2 @@
+// The start: builds the scene, then runs the action lines of standard input.
+new Scene().Run(System.Console.In);
