@@ -18,13 +18,15 @@ public class Scene
     public static readonly string[] Tags = { "Brave", "Calm", "Clever", "Kind", "Loyal", "Lucky", "Quick", "Strong" };
 
     private readonly Dictionary<string, GameObject> objects = new Dictionary<string, GameObject>();
-    private readonly GameObject editor = new GameObject("Editor");
+    private readonly GameObject editor;
     private readonly List<MonoBehaviour> scripts = new List<MonoBehaviour>();
 
     public readonly UIDocument card;
 
     public Scene()
     {
+        // The scripts' object, which holds no control.
+        editor = Make("Editor");
         card = editor.AddComponent<UIDocument>();
         card.sourceFile = Path.Combine(AppContext.BaseDirectory, "Card.uxml");
 
@@ -143,6 +145,8 @@ public class Scene
                 script.GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(script, null);
         }
     }
+
+    public GameObject Find(string name) => objects[name];
 
     public T Get<T>(string name) => objects[name].GetComponent<T>();
 
