@@ -59,14 +59,12 @@ public class Color_Tab : MonoBehaviour
 
     public void InputR(string value)
     {
-        // byte.Parse throws on empty, non-numeric or out-of-range text, so the range check after
-        // it always passes.
-        byte newR = byte.Parse(value);
-        if (newR >= 0 && newR <= 255)
+        // Empty, non-numeric or out-of-range text is ignored.
+        if (int.TryParse(value, out int newR) && newR >= 0 && newR <= 255)
         {
             // Setting the slider fires SliderR, which already converts to hex, so the conversion
             // runs twice.
-            sliders[0].value = byte.Parse(value);
+            sliders[0].value = newR;
             RGB_ToHex();
         }
     }
@@ -81,10 +79,9 @@ public class Color_Tab : MonoBehaviour
 
     public void InputG(string value)
     {
-        byte newG = byte.Parse(value);
-        if (newG >= 0 && newG <= 255)
+        if (int.TryParse(value, out int newG) && newG >= 0 && newG <= 255)
         {
-            sliders[1].value = byte.Parse(value);
+            sliders[1].value = newG;
             RGB_ToHex();
         }
     }
@@ -99,10 +96,9 @@ public class Color_Tab : MonoBehaviour
 
     public void InputB(string value)
     {
-        byte newB = byte.Parse(value);
-        if (newB >= 0 && newB <= 255)
+        if (int.TryParse(value, out int newB) && newB >= 0 && newB <= 255)
         {
-            sliders[2].value = byte.Parse(value);
+            sliders[2].value = newB;
             RGB_ToHex();
         }
     }

@@ -103,8 +103,9 @@ public class JobTests
     [Fact]
     public void FieldsMoveTheirSliderAndBadValuesChangeNothing()
     {
-        var scene = Run("RInput 64\nRInput abc\nGInput 300\nHex #12345\nHex notacolour");
+        var scene = Run("RInput 64\nRInput\nRInput abc\nGInput 300\nHex #12345\nHex notacolour");
 
+        Assert.DoesNotContain("Exception", printed);
         Assert.Equal(new[] { 64f, 255f, 255f }, new[] { "R", "G", "B" }.Select(c => scene.Get<Slider>(c).value));
         Assert.Equal("64", scene.Get<TMP_Text>("RPlaceholder").text);
         Assert.Equal("#40FFFF", scene.Get<TMP_Text>("HexPlaceholder").text);
