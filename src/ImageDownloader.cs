@@ -19,6 +19,7 @@ public class ImageDownloader : MonoBehaviour
         string filePath = Path.Combine(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "Downloads"), "card.png");
 
         File.WriteAllBytes(filePath, thisTexture.EncodeToPNG());
+        Destroy(thisTexture);
     }
 
     public void DownloadNewCounter()
@@ -28,6 +29,7 @@ public class ImageDownloader : MonoBehaviour
         string filePath = Path.Combine(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "Downloads"), "counter.png");
 
         File.WriteAllBytes(filePath, thisTexture.EncodeToPNG());
+        Destroy(thisTexture);
     }
 
     private Texture2D TextureTo2D(Texture texture)
@@ -47,6 +49,7 @@ public class ImageDownloader : MonoBehaviour
         // released texture.
         RenderTexture.active = null;
         currentRT.Release();
+        Destroy(currentRT);
 
         return texture2d;
     }

@@ -10,6 +10,12 @@ namespace UnityEngine
     public class Object
     {
         public string name;
+
+        /// <summary>
+        /// Unity frees the engine's copy here; the stand-in has none, and the garbage collector
+        /// frees the rest.
+        /// </summary>
+        public static void Destroy(Object obj) { }
     }
 
     public class Component : Object
