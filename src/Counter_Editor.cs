@@ -44,11 +44,17 @@ public class Counter_Editor : MonoBehaviour
         sliderX.value = 0;
         sliderY.value = 0;
 
-        // Listeners are added each time the component is enabled, so disabling and enabling again
-        // adds duplicates.
+        // Listeners are added each time the component is enabled and removed in OnDisable.
         sliderX.onValueChanged.AddListener((_) => PositionChange());
         sliderY.onValueChanged.AddListener((_) => PositionChange());
         positionReset.onClick.AddListener(ResetPosition);
+    }
+
+    private void OnDisable()
+    {
+        sliderX.onValueChanged.RemoveAllListeners();
+        sliderY.onValueChanged.RemoveAllListeners();
+        positionReset.onClick.RemoveAllListeners();
     }
 
     #region character

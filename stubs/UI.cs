@@ -11,6 +11,8 @@ namespace UnityEngine.Events
 
         public void AddListener(Action call) => listeners += call;
 
+        public void RemoveAllListeners() => listeners = null;
+
         public void Invoke() => listeners?.Invoke();
     }
 
@@ -19,6 +21,8 @@ namespace UnityEngine.Events
         private Action<T> listeners;
 
         public void AddListener(Action<T> call) => listeners += call;
+
+        public void RemoveAllListeners() => listeners = null;
 
         public void Invoke(T value) => listeners?.Invoke(value);
     }
