@@ -112,13 +112,13 @@ public class Counter_Editor : MonoBehaviour
             if (prevHeight != 0)
             {
                 // Same as WidthChange with width following height under keepScale.
-                float f = newHeight / prevHeight;
-                float n = prevWidth * f;
+                float factor = newHeight / prevHeight;
+                float newWidth = prevWidth * factor;
 
-                prevWidth = keepScale ? n : prevWidth;
+                prevWidth = keepScale ? newWidth : prevWidth;
                 prevHeight = newHeight;
 
-                character.rectTransform.sizeDelta = new(keepScale ? n : prevWidth, newHeight);
+                character.rectTransform.sizeDelta = new(keepScale ? newWidth : prevWidth, newHeight);
 
                 prevText.text = $"Preview {prevWidth}x{prevHeight}";
             }

@@ -111,14 +111,14 @@ public class characterEditor : MonoBehaviour
             // Same guard and ratio logic as WidthChange, with width following height.
             if (prevHeight != 0)
             {
-                float f = newHeight / prevHeight;
-                float n = prevWidth * f;
+                float factor = newHeight / prevHeight;
+                float newWidth = prevWidth * factor;
 
-                prevWidth = keepScale ? n : prevWidth;
+                prevWidth = keepScale ? newWidth : prevWidth;
                 prevHeight = newHeight;
 
                 chara.style.height = newHeight;
-                chara.style.width = keepScale ? n : prevWidth;
+                chara.style.width = keepScale ? newWidth : prevWidth;
 
                 prevText.text = $"Preview {prevWidth}x{prevHeight}";
             }
