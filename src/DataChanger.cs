@@ -50,9 +50,9 @@ public class DataChanger : MonoBehaviour
 
     void Start()
 	{
-		foreach (var tag in categoryToggles)
+		foreach (var toggle in categoryToggles)
 		{
-			tag.onValueChanged.AddListener(_ => ChangeCategory());
+			toggle.onValueChanged.AddListener(_ => ChangeCategory());
 		}
 
 		foreach (var toggle in tagToggles)
