@@ -171,8 +171,7 @@ public class DataChanger : MonoBehaviour
     public void ArrayResize(float value)
     {
         // The float is cast to a byte, so a fractional value is truncated.
-        var val = (byte)value;
-        abilityCount = val;
+        abilityCount = (byte)value;
         abilityCounter.text = "Abilities: " + value.ToString();
 
         AbilityChange();
